@@ -51,7 +51,7 @@ namespace RoseColoredGlasses.Tests
         /// <summary>Waits until MainPage's camera has been made and has raised Initialized.</summary>
         protected void UntilCameraReady()
         {
-            Until(() => Microsoft.Devices.PhotoCamera.Current != null);
+            Until(() => Send("screen").Contains("Viewport filled by the camera"));
             Thread.Sleep(150);
             Phone.Run(() => { });
         }
