@@ -40,6 +40,7 @@ namespace Microsoft.Devices
         private bool disposed;
         private FlashMode flashMode = FlashMode.Off;
         internal int Focused;
+        internal bool HasRaisedInitialized;
 
         public PhotoCamera()
         {
@@ -48,6 +49,7 @@ namespace Microsoft.Devices
             {
                 if (!disposed)
                     Initialized?.Invoke(this, new CameraOperationCompletedEventArgs());
+                HasRaisedInitialized = true;
             });
         }
 

@@ -39,6 +39,8 @@ namespace PhoneHost
         {
             Deployment.Current?.Dispatcher.Stop();
             CameraButtons.Reset();
+            PhotoCamera.Current = null;
+            ToastPrompt.Shown = null;
             Deployment.Current = new Deployment();
             Dispatcher.Ended = e =>
             {

@@ -48,11 +48,10 @@ namespace RoseColoredGlasses.Tests
             }
         }
 
-        /// <summary>Waits until MainPage's camera has been made and has raised Initialized.</summary>
+        /// <summary>Waits until MainPage's camera has raised Initialized and the page has taken note.</summary>
         protected void UntilCameraReady()
         {
-            Until(() => Send("screen").Contains("Viewport filled by the camera"));
-            Thread.Sleep(150);
+            Until(() => Microsoft.Devices.PhotoCamera.Current?.HasRaisedInitialized == true);
             Phone.Run(() => { });
         }
     }
