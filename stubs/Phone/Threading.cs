@@ -111,8 +111,6 @@ namespace System.Windows.Threading
 
     public class DispatcherTimer
     {
-        /// <summary>Running timers stay reachable, as the runtime keeps them, until they stop.</summary>
-        private static readonly HashSet<DispatcherTimer> Running = new HashSet<DispatcherTimer>();
         private readonly Dispatcher dispatcher = Deployment.Current.Dispatcher;
         private Timer timer;
 
@@ -121,8 +119,6 @@ namespace System.Windows.Threading
 
         public void Start()
         {
-            lock (Running)
-                Running.Add(this);
             timer = new Timer(_ => dispatcher.BeginInvoke(() =>
             {
                 if (timer != null)
@@ -134,8 +130,6 @@ namespace System.Windows.Threading
         {
             timer?.Dispose();
             timer = null;
-            lock (Running)
-                Running.Remove(this);
         }
     }
 }

@@ -18,10 +18,10 @@ namespace RoseColoredGlasses.Tests
             try
             {
                 Launch();
-                Send("tap Viewport");
+                Send("shutter full");
                 Assert.False(Directory.Exists(folder));
                 UntilCameraReady();
-                Send("shutter full");
+                Send("tap Viewport");
                 Until(() => Output.Contains("toast: The snapshot was saved."));
                 var file = Assert.Single(Directory.GetFiles(folder));
                 Assert.Matches(@"RoseColoredGlasses_\d{4}-\d\d-\d\d_\d\d-\d\d-\d\d\.jpg$", file);
