@@ -10,6 +10,7 @@ namespace RoseColoredGlasses.Tests
         [Fact]
         public void IsoStoreHelperSavesLoadsAndDeletes()
         {
+            IsoStoreHelper.DeleteFile("helper.bin");
             Assert.False(IsoStoreHelper.Save(new byte[0], "helper.bin"));
             Assert.False(IsoStoreHelper.Exists("helper.bin"));
             Assert.Null(IsoStoreHelper.Load("helper.bin"));
