@@ -26,10 +26,6 @@ namespace Microsoft.Devices
 
     public class CameraOperationCompletedEventArgs : EventArgs
     {
-        public bool Succeeded
-        {
-            get { return true; }
-        }
     }
 
     public class PhotoCamera : IDisposable

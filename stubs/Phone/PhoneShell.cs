@@ -96,12 +96,11 @@ namespace Microsoft.Phone.Controls
             }
             catch (Exception e)
             {
-                NavigationFailed?.Invoke(this, new NavigationFailedEventArgs(source, e is TargetInvocationException ? e.InnerException : e));
+                NavigationFailed?.Invoke(this, new NavigationFailedEventArgs(e is TargetInvocationException ? e.InnerException : e));
                 return false;
             }
-            page.Uri = source;
             page.NavigationService = navigationService;
-            Content?.NavigatedFrom(new NavigationEventArgs(page, source));
+            Content?.NavigatedFrom(new NavigationEventArgs());
             pages.Push(page);
             Arrive();
             return true;
@@ -111,7 +110,7 @@ namespace Microsoft.Phone.Controls
         internal bool GoBack()
         {
             var left = pages.Pop();
-            left.NavigatedFrom(new NavigationEventArgs(Content, Content?.Uri));
+            left.NavigatedFrom(new NavigationEventArgs());
             if (Content == null)
                 return false;
             Arrive();
@@ -120,7 +119,7 @@ namespace Microsoft.Phone.Controls
 
         private void Arrive()
         {
-            var e = new NavigationEventArgs(Content, Content.Uri);
+            var e = new NavigationEventArgs();
             Content.NavigatedTo(e);
             Navigated?.Invoke(this, e);
             Content.Load(null);
