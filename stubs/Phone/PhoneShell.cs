@@ -28,8 +28,6 @@ namespace Microsoft.Phone.Controls
 
     public class PhoneApplicationPage : UserControl
     {
-        internal Uri Uri;
-
         public IApplicationBar ApplicationBar { get; set; }
         public NavigationService NavigationService { get; internal set; }
         public PageOrientation Orientation { get; internal set; }
