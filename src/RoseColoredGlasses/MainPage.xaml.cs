@@ -169,7 +169,8 @@ namespace RoseColoredGlasses
 
         /// <summary>
         /// Turns the light off before the page is left, then queues isFlashOn back to true. The
-        /// flag is restored only after the current UI work has finished.
+        /// flag is restored only after the current UI work has finished, and the next camera's
+        /// Initialized turns the light on again.
         /// </summary>
         private void DisableFlashIfOn()
         {
@@ -194,9 +195,13 @@ namespace RoseColoredGlasses
             // the camera sometimes isn't ready on navigated to
             DispatcherHelper.BeginInvokeDelayed(200, () =>
                                                      {
-                                                         // Camera setup runs 200 ms after navigation. Every
-                                                         // handler attached here is detached again in
-                                                         // OnNavigatedFrom.
+                                                         // Camera setup runs 200 ms after navigation, unless
+                                                         // the page was left by then. Every handler attached
+                                                         // here is detached again in OnNavigatedFrom.
+                                                         if (((App) Application.Current).RootFrame.Content != this)
+                                                         {
+                                                             return;
+                                                         }
                                                          photoCamera = new PhotoCamera();
                                                          photoCamera.Initialized += PhotoCameraInitialized;
                                                          CameraButtons.ShutterKeyHalfPressed += PhotoCameraButtonHalfPress;
@@ -237,8 +242,16 @@ namespace RoseColoredGlasses
         private void PhotoCameraInitialized(object sender, CameraOperationCompletedEventArgs e)
         {
             // Initialized may arrive off the UI thread, so the flag is written through the
-            // dispatcher.
-            DispatcherHelper.BeginInvoke(() => isInitialized = true);
+            // dispatcher. A light still marked on from the last visit is turned on again.
+            DispatcherHelper.BeginInvoke(() =>
+                                             {
+                                                 isInitialized = true;
+                                                 if (isFlashOn)
+                                                 {
+                                                     isFlashOn = false;
+                                                     SwitchFlash();
+                                                 }
+                                             });
         }
 
         private void PhotoCameraButtonFullPress(object sender, EventArgs e)
@@ -274,8 +287,8 @@ namespace RoseColoredGlasses
             {
                 return;
             }
-            // The flash animation starts at once on the UI thread; capture and saving run on a
-            // worker.
+            // The flash animation starts at once; capture and saving are queued after it on the
+            // UI thread, which alone may use the bitmaps.
             FlashlightRectStoryboard.Begin();
             double width = photoCamera.PreviewResolution.Width;
             double height = photoCamera.PreviewResolution.Height;
@@ -289,7 +302,7 @@ namespace RoseColoredGlasses
             // Holds the negated right margin of the viewport, used below as a horizontal shift.
             var margin = -Viewport.Margin.Right;
 
-            ThreadPool.QueueUserWorkItem((state) =>
+            DispatcherHelper.BeginInvoke(() =>
             {
                 photoCamera.GetPreviewBufferArgb32(snapshot.Pixels);
                 var snapshotSourceRect = new Rect(0, 0, width, height);
@@ -326,7 +339,7 @@ namespace RoseColoredGlasses
                     library.SavePicture(filename, stream);
                 }
 
-                // The toast is UI and must be shown from the dispatcher, not the worker thread.
+                // The toast is queued to show once the save has finished.
                 DispatcherHelper.BeginInvoke(() => new ToastPrompt { Message = "The snapshot was saved.", MillisecondsUntilHidden = 2000 }.Show());
             });
         }

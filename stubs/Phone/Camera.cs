@@ -127,13 +127,17 @@ namespace Microsoft.Devices
 
 namespace System.Windows.Media.Imaging
 {
+    /// <summary>Like every element of the UI, a bitmap may be used from the UI thread alone.</summary>
     public class WriteableBitmap : ImageSource
     {
+        private readonly int pixelWidth, pixelHeight;
+        private readonly int[] pixels;
+
         public WriteableBitmap(int pixelWidth, int pixelHeight)
         {
-            PixelWidth = pixelWidth;
-            PixelHeight = pixelHeight;
-            Pixels = new int[pixelWidth * pixelHeight];
+            this.pixelWidth = pixelWidth;
+            this.pixelHeight = pixelHeight;
+            pixels = new int[pixelWidth * pixelHeight];
         }
 
         /// <summary>A renderer is not rebuilt: the element renders as a transparent bitmap of its size.</summary>
@@ -142,9 +146,27 @@ namespace System.Windows.Media.Imaging
         {
         }
 
-        public int PixelWidth { get; }
-        public int PixelHeight { get; }
-        public int[] Pixels { get; }
+        public int PixelWidth
+        {
+            get { return Verify(pixelWidth); }
+        }
+
+        public int PixelHeight
+        {
+            get { return Verify(pixelHeight); }
+        }
+
+        public int[] Pixels
+        {
+            get { return Verify(pixels); }
+        }
+
+        private static T Verify<T>(T value)
+        {
+            if (!Deployment.Current.Dispatcher.CheckAccess())
+                throw new UnauthorizedAccessException("Invalid cross-thread access.");
+            return value;
+        }
     }
 
     public static class Extensions

@@ -15,10 +15,17 @@ namespace System.Windows.Threading
         private bool busy = true;
         private bool stopped;
         private TaskCompletionSource<MessageBoxResult> box;
+        private readonly Thread thread;
 
         internal Dispatcher()
         {
-            new Thread(Run) { IsBackground = true, Name = "UI" }.Start();
+            thread = new Thread(Run) { IsBackground = true, Name = "UI" };
+            thread.Start();
+        }
+
+        public bool CheckAccess()
+        {
+            return Thread.CurrentThread == thread;
         }
 
         public void BeginInvoke(Action a)

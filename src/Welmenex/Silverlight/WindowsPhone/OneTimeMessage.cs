@@ -8,7 +8,8 @@ namespace Welmenex.Silverlight.WindowsPhone
     internal static class OneTimeMessage
     {
         /// <summary>
-        /// Shown ids are kept as one text file, one id per line, and matched by substring.
+        /// Shown ids are kept as one text file, each after a line break, and matched whole between
+        /// line breaks.
         /// </summary>
         private const string Path = "OneTimeMessages.txt";
 
@@ -56,7 +57,7 @@ namespace Welmenex.Silverlight.WindowsPhone
                     contents = streamReader.ReadToEnd();
 
                 //Check if message ID has been shown before
-                if (!contents.Contains(id))
+                if (!(contents + "\r\n").Contains("\r\n" + id + "\r\n"))
                 {
                     //Issue message handler for displaying the message
                     bool messageHandled = false;
