@@ -54,12 +54,12 @@ namespace Welmenex.Silverlight.WindowsPhone
             return Convert.ToBase64String((byte[]) userId);
 		}
 
-		public static string GeDeviceHardwareVersion()
+		public static string GetDeviceHardwareVersion()
 		{
 			return DeviceStatus.DeviceHardwareVersion;
 		}
 
-		public static string GeDeviceFirmwareVersion()
+		public static string GetDeviceFirmwareVersion()
 		{
 			return DeviceStatus.DeviceFirmwareVersion;
 		}

@@ -41,9 +41,9 @@ namespace Welmenex.Silverlight.WindowsPhone
 			// Empty when the device id cannot be read.
 			stringBuilder.AppendFormat("ID: {0}", DevicePropertiesHelper.GetDeviceIdAsBase64());
 			stringBuilder.AppendLine();
-			stringBuilder.AppendFormat("DeviceHardwareVersion: {0}", DevicePropertiesHelper.GeDeviceHardwareVersion());
+			stringBuilder.AppendFormat("DeviceHardwareVersion: {0}", DevicePropertiesHelper.GetDeviceHardwareVersion());
 			stringBuilder.AppendLine();
-			stringBuilder.AppendFormat("DeviceFirmwareVersion: {0}", DevicePropertiesHelper.GeDeviceFirmwareVersion());
+			stringBuilder.AppendFormat("DeviceFirmwareVersion: {0}", DevicePropertiesHelper.GetDeviceFirmwareVersion());
 			stringBuilder.AppendLine();
 			stringBuilder.AppendFormat("OS  Version: {0}", Environment.OSVersion);
 			stringBuilder.AppendLine();
