@@ -114,9 +114,9 @@ namespace RoseColoredGlasses
 
         private bool IsWhiteTheme()
         {
-            var backgroundColor = Application.Current.Resources["PhoneBackgroundBrush"] as SolidColorBrush;
+            var backgroundBrush = Application.Current.Resources["PhoneBackgroundBrush"] as SolidColorBrush;
             // A missing or non-solid brush counts as the dark theme.
-            return backgroundColor != null && backgroundColor.Color == Colors.White;
+            return backgroundBrush != null && backgroundBrush.Color == Colors.White;
         }
 
         /// <summary>
@@ -144,7 +144,7 @@ namespace RoseColoredGlasses
                 }
 
 // ReSharper disable AccessToModifiedClosure
-                ThreadStart def = delegate
+                ThreadStart focusLoop = delegate
                                       {
                                           try
                                           {
@@ -160,7 +160,7 @@ namespace RoseColoredGlasses
                                       };
 // ReSharper restore AccessToModifiedClosure
 
-                var focusThread = new Thread(def);
+                var focusThread = new Thread(focusLoop);
                 // Set before Start so the loop's first check already sees true.
                 isFlashOn = true;
                 focusThread.Start();

@@ -30,19 +30,19 @@ namespace Welmenex.Silverlight.WindowsPhone
                                     action.Invoke();
                                     return;
                                 }
-                                DispatcherTimer t = new DispatcherTimer()
+                                DispatcherTimer timer = new DispatcherTimer()
                                                         {
                                                             Interval = TimeSpan.FromMilliseconds(milliseconds)
                                                         };
-                                t.Tick += (s, e) =>
+                                timer.Tick += (s, e) =>
                                               {
                                                   // Stopped before the action runs, so each call fires
                                                   // exactly once.
-                                                  t.Stop();
-                                                  t = null;
+                                                  timer.Stop();
+                                                  timer = null;
                                                   action.Invoke();
                                               };
-                                t.Start();
+                                timer.Start();
                             });
         }
     }

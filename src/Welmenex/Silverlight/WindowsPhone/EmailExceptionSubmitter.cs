@@ -76,9 +76,9 @@ namespace Welmenex.Silverlight.WindowsPhone
                                                                           }
                                                                           else
                                                                           {
-                                                                              MessageBoxResult q = MessageBox.Show(QuestionSendEmail, MessageBoxCaption,
+                                                                              MessageBoxResult answer = MessageBox.Show(QuestionSendEmail, MessageBoxCaption,
                                                                                                                    MessageBoxButton.OKCancel);
-                                                                              if (q == MessageBoxResult.OK)
+                                                                              if (answer == MessageBoxResult.OK)
                                                                               {
                                                                                   StringBuilder bodySb = new StringBuilder();
                                                                                   bodySb.AppendLine(EmailBodyPrefix);
