@@ -52,8 +52,7 @@ namespace Welmenex.Silverlight.WindowsPhone
 			// A null version makes Split throw.
 			var version = GetVersion();
 			var versions = version.Split('.');
-			var versionMajorMinor = versions.Length > 1 ? string.Format("{0}.{1}", versions[0], versions[1]) : version;
-			return versionMajorMinor;
+			return versions.Length > 1 ? string.Format("{0}.{1}", versions[0], versions[1]) : version;
 		}
 
 		/// <summary>
